@@ -60,8 +60,9 @@ namespace KNmDocrlBD
 
         #region IAppServer Members
         /// <summary>
-        /// Retried once after reconnecting on both a lost connection and a timeout; the retry sits
-        /// inside a catch block, so a second failure leaves without further wrapping.
+        /// Retried once after reconnecting on a lost connection; the retry sits inside a catch block,
+        /// so a second failure leaves without further wrapping. A timeout is not retried, since the
+        /// server may already have applied the delta.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -81,11 +82,9 @@ namespace KNmDocrlBD
                 object obj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return obj == null ? System.DBNull.Value : obj;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
-                InicializaServer();
-                object obj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return obj == null ? System.DBNull.Value : obj;
+                throw new COMException(e.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -516,14 +515,10 @@ namespace KNmDocrlBD
                 pDataOUT = objDataOUT;
                 return tReturn;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
-                InicializaServer();
-                object[] objDataIN = (object[])pDataIN;
-                object[] objDataOUT;
-                int tReturn = com.EjecutarSQL(objDataIN, out objDataOUT, out pStError);
-                pDataOUT = objDataOUT;
-                return tReturn;
+                // Not retried: the server may already have executed the statement.
+                throw new COMException(e.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {

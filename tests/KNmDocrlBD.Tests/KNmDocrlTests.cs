@@ -250,8 +250,8 @@ namespace KNmDocrlBD.Tests
                 object parametros = DBNull.Value, ownerData, datosOUT;
                 string error;
                 Assert.Equal("uno", Leer(registros, "reconexion", -1, ref parametros, out ownerData));
-                Assert.Equal(DBNull.Value, Escribir(cambios, "reconexion", "dos"));
-                Assert.Equal(0, sql.EjecutarSQL(new object[] { "DELETE FROM t" }, out datosOUT, out error));
+                Assert.Contains("ingrese nuevamente", Assert.Throws<COMException>(() => Escribir(cambios, "reconexion", "dos")).Message);
+                Assert.Contains("ingrese nuevamente", Assert.Throws<COMException>(() => sql.EjecutarSQL(new object[] { "DELETE FROM t" }, out datosOUT, out error)).Message);
                 Assert.Contains("ingrese nuevamente", Assert.Throws<COMException>(() => sinReintento.Generic(new object[] { 1 }, out datosOUT)).Message);
                 Assert.Equal("Debe indicar el usuario", Assert.Throws<COMException>(() => Leer(rechazado, "reconexion", -1, ref parametros, out ownerData)).Message);
             }
