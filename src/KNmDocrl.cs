@@ -282,12 +282,14 @@ namespace KNmDocrlBD
         #region IAppServerGateway Members
         /// <summary>
         /// The two values feed ServiceWrapper to build the channel and are cached for later
-        /// reconnects; every call replaces com without closing the previous channel.
+        /// reconnects; every call aborts the previous channel before replacing com.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             this.g_valueA = valueA;
             this.g_valueB = valueB;
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new ServiceWrapper<ServiceReference.IKNmDocrlWCF>(valueA, valueB).Channel;
         }
 
