@@ -1,7 +1,5 @@
 using System;
 using System.ServiceModel;
-using System.ServiceModel.Description;
-using System.ServiceModel.Channels;
 using System.Runtime.InteropServices;
 using KactusDiscovery;
 
