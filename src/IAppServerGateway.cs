@@ -10,7 +10,7 @@ namespace KNmDocrlBD
     [Guid("41A88D03-025D-431E-A8BA-3522151B6CA1")]
     public interface IAppServerGateway
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string servidor, string puerto);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();

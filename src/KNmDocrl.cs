@@ -28,8 +28,8 @@ namespace KNmDocrlBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_servidor;
+        private string g_puerto;
         /// <summary>
         /// Appended to the exception type name for timeouts and lost connections that are not
         /// retried, so the client sees this prompt to sign in again.
@@ -46,7 +46,7 @@ namespace KNmDocrlBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             // If ProgramLogin itself hits a communication failure or timeout it returns 0 rather
             // than throwing, so this check passes and the retry that follows runs on the new
             // channel.
@@ -282,13 +282,13 @@ namespace KNmDocrlBD
         /// The two values feed ServiceWrapper to build the channel and are cached for later
         /// reconnects; every call aborts the previous channel before replacing com.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string servidor, string puerto)
         {
-            this.g_valueA = valueA;
-            this.g_valueB = valueB;
+            this.g_servidor = servidor;
+            this.g_puerto = puerto;
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = new ServiceWrapper<ServiceReference.IKNmDocrlWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<ServiceReference.IKNmDocrlWCF>(servidor, puerto).Channel;
         }
 
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
