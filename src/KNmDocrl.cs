@@ -101,7 +101,7 @@ namespace KNmDocrlBD
             object[] arrPar;
             // The service takes an object[], so a lone value is wrapped as a one-element array; a
             // DBNull value has already become an empty string, giving [""].
-            if ((Params is object[]) && (!(Params is System.DBNull)))
+            if (Params is object[])
                 arrPar = (object[])Params;
             else
             {
@@ -298,9 +298,8 @@ namespace KNmDocrlBD
                 // Cached before the cast, so a reconnect replays exactly what the client sent,
                 // even if the call then fails.
                 this.g_data_in = p_data_in;
-                object[] objDataIN = (object[])p_data_in;
                 object[] objDataOUT;
-                int tReturn = com.ProgramLogin(objDataIN, out objDataOUT, out p_txtError);
+                int tReturn = com.ProgramLogin((object[])p_data_in, out objDataOUT, out p_txtError);
                 p_data_out = objDataOUT;
                 return tReturn;
             }
@@ -418,9 +417,8 @@ namespace KNmDocrlBD
         {
             try
             {
-                object[] objData = (object[])pArrPrograma;
                 object[] objDataOUT;
-                com.BuscarPathProgramaArreglo(objData, pStParams, pStTipUsua, pStCodUsua, out objDataOUT);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out objDataOUT);
                 pDataOUT = objDataOUT;
             }
             catch (FaultException e)
@@ -445,9 +443,7 @@ namespace KNmDocrlBD
         {
             try
             {
-                object[] objDataIN = (object[])pDataIN;
-                int tReturn = com.GenerarRMT(objDataIN);
-                return tReturn;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException e)
             {
@@ -471,8 +467,7 @@ namespace KNmDocrlBD
         {
             try
             {
-                object[] objDataIN = (object[])pDataIN;
-                com.AsignaEmpresa(objDataIN);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException e)
             {
@@ -496,9 +491,8 @@ namespace KNmDocrlBD
         {
             try
             {
-                object[] objDataIN = (object[])pDataIN;
                 object[] objDataOUT;
-                int tReturn = com.EjecutarSQL(objDataIN, out objDataOUT, out pStError);
+                int tReturn = com.EjecutarSQL((object[])pDataIN, out objDataOUT, out pStError);
                 pDataOUT = objDataOUT;
                 return tReturn;
             }
@@ -509,9 +503,8 @@ namespace KNmDocrlBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object[] objDataIN = (object[])pDataIN;
                 object[] objDataOUT;
-                int tReturn = com.EjecutarSQL(objDataIN, out objDataOUT, out pStError);
+                int tReturn = com.EjecutarSQL((object[])pDataIN, out objDataOUT, out pStError);
                 pDataOUT = objDataOUT;
                 return tReturn;
             }
@@ -530,9 +523,8 @@ namespace KNmDocrlBD
         {
             try
             {
-                object[] objDataIN = (object[])pDataIn;
                 object[] objDataOUT;
-                int tReturn = com.Procesar(objDataIN, out objDataOUT, out pStError);
+                int tReturn = com.Procesar((object[])pDataIn, out objDataOUT, out pStError);
                 pDataOut = objDataOUT;
                 return tReturn;
             }
